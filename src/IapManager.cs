@@ -55,6 +55,9 @@ public class IapManager : MonoBehaviour, IStoreListener
 
     public string inapp_package_red_hottime;
 
+    [Header("receipt server")]
+    public string receiptServerUrl = "https://receipts.example/v2/receipt/percent/android";
+
     #endregion
     private static IStoreController m_StoreController;
     private static IExtensionProvider m_StoreExtensionProvider;
@@ -703,6 +706,7 @@ public class IapManager : MonoBehaviour, IStoreListener
 
     private void SendToAdbrix(string orderID, string productID, string productName, double price, string category)
     {
+        Adbrix.Purchase(orderID, productID, productName, price, "KRW", category);
     }
 
     #endregion
@@ -710,7 +714,7 @@ public class IapManager : MonoBehaviour, IStoreListener
     IEnumerator GetPayload(Product product)
     {
         Debug.Log("영수증 서버 연결 중");
-        WWW www = new WWW("https://receipts.example/v2/receipt/percent/android/payload");
+        WWW www = new WWW(receiptServerUrl + "/payload");
         yield return www;
 
         if (www.error == null)
@@ -736,7 +740,7 @@ public class IapManager : MonoBehaviour, IStoreListener
     {
         isPercentValid = false;
         string jsonData = args.purchasedProduct.receipt;
-        string url = "https://receipts.example/v2/receipt/percent/android/v/unityIAP";
+        string url = receiptServerUrl + "/v/unityIAP";
         WWWForm data = new WWWForm();
         data.AddField("RECEIPT", jsonData);
         WWW www = new WWW(url, data);
