@@ -20,7 +20,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            obj.destroyed = true;
             GameObject gameObject = obj as GameObject;
             if (gameObject != null)
             {
@@ -30,6 +29,7 @@ namespace UnityEngine
                 }
                 EngineLoop.objects.Remove(gameObject);
             }
+            obj.destroyed = true;
         }
 
         // The stand-in's scene is never unloaded, only quit, so every object already outlives a load.
