@@ -102,16 +102,14 @@ namespace UnityEngine.Purchasing
 
     public class StandardPurchasingModule : IPurchasingModule, IGooglePlayConfiguration
     {
-        internal string publicKey;
-
         public static StandardPurchasingModule Instance()
         {
             return new StandardPurchasingModule();
         }
 
+        // The stand-in's receipts carry no signature, so it has no use for the key.
         public void SetPublicKey(string key)
         {
-            publicKey = key;
         }
     }
 

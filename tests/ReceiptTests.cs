@@ -50,7 +50,7 @@ public class ReceiptTests : SceneTest
     public void WithAReceiptServerThatNeverAnswersTheBuyIsGrantedAfterTenSeconds()
     {
         int port = FreePort();
-        HttpListener silent = new HttpListener();
+        using HttpListener silent = new HttpListener();
         silent.Prefixes.Add("http://127.0.0.1:" + port + "/");
         silent.Start();
         new Thread(() =>
@@ -72,6 +72,5 @@ public class ReceiptTests : SceneTest
         }
         Assert.InRange(frames, 10f, 11f);
         Assert.Empty(AppsFlyer.sent);
-        silent.Close();
     }
 }
