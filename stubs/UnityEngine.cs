@@ -288,14 +288,12 @@ namespace UnityEngine
         }
     }
 
+    // The stand-in has no inspector to show the header in.
     [AttributeUsage(AttributeTargets.Field)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
